@@ -118,8 +118,7 @@ public class PlayerController : MonoBehaviour
         vcam = transform.Find("follow");
         crouchPos = transform.Find("crouchPos");
 
-        GameObject fps_cam = GameObject.Find("CM vcamFps");
-        realFpscam = fps_cam.GetComponent<CinemachinePOVextension>();
+        realFpscam = GameObject.Find("CM vcamFps").GetComponent<CinemachinePOVextension>();
         virtualCamera = GameObject.Find("CM vcamFps").GetComponent<CinemachineVirtualCamera>();
 
     }
