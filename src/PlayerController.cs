@@ -379,7 +379,6 @@ public class PlayerController : MonoBehaviour
         float currentHeight = controller.height;
         Vector3 targetCenter = isCrouching ? standingCenter : crouchingCenter;
         Vector3 currentCenter = controller.center;
-        Vector3 pos = new Vector3(0, 1, 0);
 
         // Lerp runs from the height and center read at the start, so with timeToCrouch 0.25 the
         // change takes about a quarter second; the values are set exactly after the loop because
@@ -399,11 +398,11 @@ public class PlayerController : MonoBehaviour
         // isCrouching still holds the old state here and flips only below.
         if (isCrouching)
         {
-            vcam.transform.position += pos;
+            vcam.transform.position += Vector3.up;
         }
         else
         {
-            vcam.transform.position -= pos;
+            vcam.transform.position -= Vector3.up;
         }
 
 
