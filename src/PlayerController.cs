@@ -46,7 +46,7 @@ public class PlayerController : MonoBehaviour
     [SerializeField] private bool isSprinting;
     [SerializeField] private bool isJumping;
     [SerializeField] private bool isCrouching;
-    private Transform vcam;
+    private Transform followPoint;
     private Transform crouchPos;
     #endregion
 
@@ -115,7 +115,7 @@ public class PlayerController : MonoBehaviour
         inputManager = InputManager.Instance;
         cameraTransform = Camera.main.transform;
 
-        vcam = transform.Find("follow");
+        followPoint = transform.Find("follow");
         crouchPos = transform.Find("crouchPos");
 
         realFpscam = GameObject.Find("CM vcamFps").GetComponent<CinemachinePOVextension>();
@@ -398,11 +398,11 @@ public class PlayerController : MonoBehaviour
         // isCrouching still holds the old state here and flips only below.
         if (isCrouching)
         {
-            vcam.transform.position += Vector3.up;
+            followPoint.transform.position += Vector3.up;
         }
         else
         {
-            vcam.transform.position -= Vector3.up;
+            followPoint.transform.position -= Vector3.up;
         }
 
 
